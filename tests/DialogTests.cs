@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows.Forms;
 using Com.PeltaTia.UI;
 using Xunit;
@@ -10,13 +11,22 @@ namespace Com.PeltaTia.Tests
     public class DialogTests
     {
         /// <summary>
-        /// Shows the form modally and, once it is up, clicks the named button or hands the form
-        /// a key press as its message loop does (Xvfb has no window manager to focus it).
+        /// Waits for a form of type T to open, lets prepare fill it, then clicks the named button
+        /// or hands the form a key press as its message loop does (Xvfb has no window manager to
+        /// focus it).
         /// </summary>
-        internal static DialogResult Answer(Form form, string buttonOrKey)
+        internal static void AnswerWhenOpen<T>(string buttonOrKey, Action<T> prepare = null) where T : Form
         {
-            form.Shown += (sender, e) => form.BeginInvoke(new Action(() =>
+            Timer timer = new Timer { Interval = 50 };
+            timer.Tick += (sender, e) =>
             {
+                T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+                if (form == null)
+                {
+                    return;
+                }
+                timer.Dispose();
+                prepare?.Invoke(form);
                 Keys key;
                 if (Enum.TryParse(buttonOrKey, out key))
                 {
@@ -27,7 +37,13 @@ namespace Com.PeltaTia.Tests
                 {
                     ((Button)Control(form, buttonOrKey)).PerformClick();
                 }
-            }));
+            };
+            timer.Start();
+        }
+
+        private static DialogResult Answer(Form form, string buttonOrKey)
+        {
+            AnswerWhenOpen<Form>(buttonOrKey);
             return form.ShowDialog();
         }
 

@@ -6,8 +6,8 @@ namespace Com.PeltaTia.DataStructures
     [Serializable]
     public class HistoryQueue : Queue
     {
-        const String outerSeparator = "-OuSeK_";
-        const String innerSeparator = "-PaP_";
+        internal const String outerSeparator = "-OuSeK_";
+        internal const String innerSeparator = "-PaP_";
 
         private int fixedCapacity;
 
