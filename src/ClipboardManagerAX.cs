@@ -242,7 +242,10 @@ namespace Com.PeltaTia {
       }
 
       if (image != null) {
-        ImageInfo imageInfo = new ImageInfo(Image.FromStream(new MemoryStream(image)));
+        ImageInfo imageInfo;
+        using (Image copied = Image.FromStream(new MemoryStream(image))) {
+          imageInfo = new ImageInfo(copied);
+        }
         File.WriteAllBytes(ImagePath(imageInfo.Guid), image);
         item = new ClipboardManagerItem(DataFormats.Bitmap, imageInfo.Info, imageInfo.Guid);
       }
