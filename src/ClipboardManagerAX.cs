@@ -242,19 +242,15 @@ namespace Com.PeltaTia {
       }
 
       if (image != null) {
-        ImageInfo imageInfo;
-        using (Image copied = Image.FromStream(new MemoryStream(image))) {
-          imageInfo = new ImageInfo(copied);
-        }
-        File.WriteAllBytes(ImagePath(imageInfo.Guid), image);
-        item = new ClipboardManagerItem(DataFormats.Bitmap, imageInfo.Info, imageInfo.Guid);
+        File.WriteAllBytes(ImagePath(item.Meta), image);
       }
       history.Enqueue(item);
       RaiseClipboardChanged();
     }
 
     /// <summary>
-    /// Text gives its item; an image gives a placeholder item and its PNG bytes.
+    /// Text gives its item; an image gives its item, whose Meta is the guid that names its file,
+    /// and its PNG bytes.
     /// </summary>
     private static ClipboardManagerItem ReadItem(IDataObject data, out byte[] image) {
       image = null;
@@ -267,11 +263,13 @@ namespace Com.PeltaTia {
         }
       }
       if (data.GetDataPresent(DataFormats.Bitmap)) {
+        Image picture = (Image)data.GetData(DataFormats.Bitmap);
+        ImageInfo imageInfo = new ImageInfo(picture);
         using (MemoryStream png = new MemoryStream()) {
-          ((Image)data.GetData(DataFormats.Bitmap)).Save(png, ImageFormat.Png);
+          picture.Save(png, ImageFormat.Png);
           image = png.ToArray();
         }
-        return new ClipboardManagerItem(DataFormats.Bitmap, string.Empty);
+        return new ClipboardManagerItem(DataFormats.Bitmap, imageInfo.Info, imageInfo.Guid);
       }
       return ClipboardManagerItem.NotSupported;
     }
