@@ -132,14 +132,16 @@ namespace Com.PeltaTia {
       try {
         ClipboardManagerItem cmi = (ClipboardManagerItem)obj;
 
-        // A text format in the other item passes this check even when this item holds another
-        // format.
-        if ((cmi.format != DataFormats.Text)   // Different string
+        // The text formats count as one; any other format must match exactly.
+        if (((cmi.format != DataFormats.Text)   // Different string
            && (cmi.format != DataFormats.UnicodeText)
            && (cmi.format != DataFormats.OemText)
+           || (this.format != DataFormats.Text)
+           && (this.format != DataFormats.UnicodeText)
+           && (this.format != DataFormats.OemText))
            && (cmi.format != this.format)) { // different types
 
-          return false; // Even in case both Text or UnicodeText
+          return false;
         }
 
         if (cmi.Content != this.Content) { // string comparison is quickest way
@@ -152,7 +154,7 @@ namespace Com.PeltaTia {
           return true;
         }
 
-        return cmi.content.Equals(this.content);
+        return object.Equals(cmi.content, this.content);
       } catch (Exception e) {
         return false;
       }

@@ -177,7 +177,7 @@ namespace Com.PeltaTia.UI
                 case Keys.Return:
                     // Enter always chooses to give feedback, whichever button has focus.
                     this.Yes();
-                    break;
+                    return true;
 
                 case Keys.Escape:
                     this.Close();

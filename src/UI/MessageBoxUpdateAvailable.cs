@@ -57,7 +57,7 @@ namespace Com.PeltaTia.UI
                 case Keys.Return:
                     // Enter always chooses Upgrade, whichever button has focus.
                     this.Yes();
-                    break;
+                    return true;
 
                 case Keys.Escape:
                     this.Close();
