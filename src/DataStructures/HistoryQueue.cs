@@ -70,21 +70,15 @@ namespace Com.PeltaTia.DataStructures
             // The copy keeps the same capacity and takes its items from a snapshot made under the
             // lock.
             HistoryQueue clone = new HistoryQueue(fixedCapacity);
-            Queue baseClone;
-            Object obj;
             lock (this)
             {
-                baseClone = BaseClone();
-                
-                foreach (Object o in baseClone)
+                foreach (Object o in BaseClone())
                 {
                     clone.BaseEnqueue(o);
                 }
-                
-                obj = clone;
             }
 
-            return obj;
+            return clone;
         }
 
         public override System.Collections.IEnumerator GetEnumerator()
@@ -140,24 +134,21 @@ namespace Com.PeltaTia.DataStructures
         
         public override bool Contains(Object obj)
         {
-            bool e;
-            bool result;
+            bool found = false;
             lock (this)
             {
-                e = false;
                 foreach (Object o in this)
                 {
                     // A null obj throws here instead of returning false.
                     if (obj.Equals(o))
                     {
-                        e = true;
+                        found = true;
                         break;
                     }
                 }
-                result = e;
             }
 
-            return result;
+            return found;
         }
 
         public override void Enqueue(Object obj)
