@@ -11,11 +11,11 @@ namespace Com.PeltaTia {
     public override Type BindToType(string assemblyName, string typeName) {
       Type deserializedType = null;
 
-      string assemVer = assemblyName.Split(new char[] { ',' })[0];
+      string assemblySimpleName = assemblyName.Split(new char[] { ',' })[0];
 
       Assembly[] assemblies = AppDomain.CurrentDomain.GetAssemblies();
       foreach (Assembly assy in assemblies) {
-        if (assemVer == assy.FullName.Split(new char[] { ',' })[0]) {
+        if (assemblySimpleName == assy.FullName.Split(new char[] { ',' })[0]) {
           deserializedType = assy.GetType(typeName);
           break;
         }
