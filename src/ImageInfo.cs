@@ -27,10 +27,9 @@ namespace Com.PeltaTia {
     public string Info {
       get {
         // Three lines, for example "800x600", then the long time, then the short date.
-        string info = width + "x" + height + " \r\n" + 
+        return width + "x" + height + " \r\n" + 
           creationDate.ToLongTimeString() + " \r\n" + 
           creationDate.ToShortDateString();
-        return info;
       }
     }
   }
