@@ -1,6 +1,5 @@
 using System.Runtime.InteropServices;
 using System.Diagnostics;                           // So that we can serve debugging requests from someone
-using Com.PeltaTia;                                 // Own objects
 
 namespace Com.PeltaTia
 {

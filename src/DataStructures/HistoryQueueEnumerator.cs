@@ -16,7 +16,7 @@ namespace Com.PeltaTia.DataStructures {
       public HistoryQueueEnumerator (HistoryQueue historyQueue) {
          count = historyQueue.Count;                           // Set count
          historyArray = historyQueue.ToArray();                // Set historyArray
-      } // HistoryQueueEnumberator (HistoryQueue historyQueue)
+      } // HistoryQueueEnumerator (HistoryQueue historyQueue)
 
       /* Public methods */
       public bool MoveNext() {   // Move
@@ -50,7 +50,7 @@ namespace Com.PeltaTia.DataStructures {
       /// The index uses the same reversed mapping as Current, but it is not bounds checked, so it
       /// must lie from 0 to count minus 1.
       /// </summary>
-      public object GetIndexOf(int index) {  // Get the item precisely on index - needed for HistoryQueue.GetIndexOf
+      public object GetIndexOf(int index) {  // Get the item precisely on index - needed for the HistoryQueue indexer
          return historyArray[count - 1 - index];
       } // GetIndexOf
 
