@@ -155,7 +155,7 @@ namespace Com.PeltaTia {
         }
 
         return object.Equals(cmi.content, this.content);
-      } catch (Exception e) {
+      } catch (Exception) {
         return false;
       }
     }
